@@ -35,7 +35,7 @@ namespace Internal
 
         private void OnOpenMainWindowClick(object sender, System.Windows.RoutedEventArgs e)
         {
-            var ins = new MainWindow();
+            var ins = new MainWindow2();
             ins.Show();
         }
 

@@ -21,6 +21,11 @@ namespace Internal
             InitializeComponent();
         }
 
+        public VideoPlayerDialog(MetroWindow owner) : this()
+        {
+            ownerWindow = owner;
+        }
+
 		bool mediaEnabled = false;
 
 		private MetroWindow ownerWindow;
