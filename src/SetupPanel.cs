@@ -29,6 +29,19 @@ namespace Internal
         private bool isExtracting;
         private bool extractionFailed;
 
+        public SetupPanel()
+        {
+            InitializeComponent();
+            cacheClearTimer.Tick += OnCacheClearTimerTick;
+            unlockTimer.Tick += OnUnlockTimerTick;
+            otherLaunchTimer.Tick += OnOtherLaunchTimerTick;
+            activationTimer.Tick += OnActivationTimerTick;
+            editGiftTimer.Tick += OnEditGiftTimerTick;
+            startGameTimer.Tick += OnStartGameTimerTick;
+            foreach (var timer in new[] { cacheClearTimer, unlockTimer, otherLaunchTimer, activationTimer, editGiftTimer, startGameTimer })
+                timer.Interval = System.TimeSpan.FromSeconds(3);
+        }
+
         private void OnButtonHelpClick(object sender, System.Windows.RoutedEventArgs e) => TanChuAnNiuZuoYong.IsOpen = true;
 
         private void OnButtonHelpMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e) => TanChuAnNiuZuoYong.IsOpen = false;
