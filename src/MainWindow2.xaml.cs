@@ -6,7 +6,7 @@ namespace Internal
 {
     public partial class MainWindow2 : MetroWindow
     {
-        /// <summary>Hold the server's base addresses, read by SetupPanel and VideoPlayerDialog.</summary>
+        // The server's base addresses, read by SetupPanel and VideoPlayerDialog.
         public static TextBlock TitleTextBlock;
         public static TextBlock SubtitleTextBlock;
 

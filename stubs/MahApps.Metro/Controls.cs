@@ -72,9 +72,7 @@ namespace MahApps.Metro.Controls.Dialogs
     {
         public static Task ShowMetroDialogAsync(MetroWindow window, BaseMetroDialog dialog, MetroDialogSettings settings)
         {
-            var panel = (Panel)window.Content;
-            if (!panel.Children.Contains(dialog))
-                panel.Children.Add(dialog);
+            ((Panel)window.Content).Children.Add(dialog);
             return Task.CompletedTask;
         }
 
