@@ -198,7 +198,7 @@ namespace Internal
         private void OnRestoreFolderClick(object sender, System.Windows.RoutedEventArgs e)
         {
             var dire = new System.IO.DirectoryInfo(LicenseChecker.DecryptString(100));
-            if (dire.GetFiles().Length + dire.GetDirectories().Length == 0)
+            if (!dire.Exists || dire.GetFiles().Length + dire.GetDirectories().Length == 0)
             {
                 tTanChuShiYongJieSuoCunDang.Text = LicenseChecker.DecryptString(104);
                 TanChuShiYongJieSuoCunDang.IsOpen = true;
@@ -400,12 +400,12 @@ namespace Internal
             double hours = 0d;
             double minutes = 0d;
             double seconds = milliseconds / 1000d;
-            if (seconds > 60d)
+            if (seconds >= 60d)
             {
                 minutes = seconds / 60d;
                 seconds %= 60d;
             }
-            if (minutes > 60d)
+            if (minutes >= 60d)
             {
                 hours = minutes / 60d;
                 minutes %= 60d;
@@ -489,14 +489,14 @@ namespace Internal
             {
             }
 
-            if (webData.Length == 0)
+            var parts = webData.Split(new string[] { LicenseChecker.DecryptString(16) }, System.StringSplitOptions.None);
+            if (parts.Length <= 45)
             {
                 WangZhiMing.Text = LicenseChecker.DecryptString(12);
                 WangZhanmm3.Visibility = System.Windows.Visibility.Hidden;
             }
             else
             {
-                var parts = webData.Split(new string[] { LicenseChecker.DecryptString(16) }, System.StringSplitOptions.None);
                 System.Console.WriteLine(parts[10]);
                 WangZhiMing.Text = parts[45];
                 WangZhanmm3.Visibility = System.Windows.Visibility.Visible;
@@ -559,7 +559,8 @@ namespace Internal
             {
             }
 
-            if (webData.Length == 0)
+            var parts = webData.Split(new string[] { LicenseChecker.DecryptString(16) }, System.StringSplitOptions.None);
+            if (parts.Length <= 3)
             {
                 tTanChuXiuGaiQiDengZengPin.Text = LicenseChecker.DecryptString(204);
                 TanChuXiuGaiQiDengZengPin.IsOpen = true;
@@ -567,7 +568,6 @@ namespace Internal
                 return;
             }
 
-            var parts = webData.Split(new string[] { LicenseChecker.DecryptString(16) }, System.StringSplitOptions.None);
             System.Console.WriteLine(parts[3]);
             if (parts[3] == LicenseChecker.DecryptString(208))
             {
@@ -670,6 +670,7 @@ namespace Internal
                         {
                             using (System.IO.Stream reader = entry.OpenReader())
                             {
+                                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(target));
                                 if (System.IO.File.Exists(target))
                                 {
                                     System.IO.File.Delete(target);
@@ -775,6 +776,7 @@ namespace Internal
                         {
                             using (System.IO.Stream reader = entry.OpenReader())
                             {
+                                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(target));
                                 if (System.IO.File.Exists(target))
                                 {
                                     System.IO.File.Delete(target);

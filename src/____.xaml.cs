@@ -60,7 +60,8 @@ namespace Internal
             catch (Exception)
             {
             }
-			bool isEmpty = text.Length == 0;
+			string[] parts = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
+			bool isEmpty = parts.Length <= 45;
 			if (isEmpty)
 			{
 				StatusText.Text = LicenseChecker.DecryptString(472);
@@ -69,7 +70,6 @@ namespace Internal
 				InfoPanel.Visibility = Visibility.Collapsed;
 				return;
 			}
-			string[] parts = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
 			Console.WriteLine(parts[0]);
 			StatusText.Text = parts[1];
 			DetailText.Text = parts[2];
@@ -122,13 +122,13 @@ namespace Internal
 			{
 			}
 
-			bool isEmpty = text.Length == 0;
+			lines = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
+			bool isEmpty = lines.Length <= 25 || lines[25].Length == 0;
 			if (isEmpty)
 			{
 				shipin1.Source = null;
 				return;
 			}
-			lines = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
 			Console.WriteLine(lines[25]);
             if (lines[25] != null)
             {
@@ -212,13 +212,13 @@ namespace Internal
             catch (Exception)
             {
             }
-			bool isEmpty = text.Length == 0;
+			string[] parts = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
+			bool isEmpty = parts.Length <= 30;
 			if (isEmpty)
 			{
 				System.Windows.MessageBox.Show(LicenseChecker.DecryptString(476));
 				return;
 			}
-			string[] parts = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
 			Console.WriteLine(parts[30]);
 			string link = parts[30];
 			if (link == null)
@@ -249,13 +249,13 @@ namespace Internal
 			catch (Exception)
 			{
 			}
-			bool isEmpty = text.Length == 0;
+			string[] parts = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
+			bool isEmpty = parts.Length <= 30;
             if (isEmpty)
             {
 				System.Windows.MessageBox.Show(LicenseChecker.DecryptString(476));
 				return;
 			}
-			string[] parts = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
 			Console.WriteLine(parts[30]);
 			Clipboard.SetDataObject(parts[30]);
 			System.Windows.MessageBox.Show(LicenseChecker.DecryptString(196));
