@@ -12,7 +12,7 @@ using System.IO;
 namespace Internal
 {
     /// <summary>
-    /// 弹窗配置.xaml 的交互逻辑
+    /// VideoPlayerDialog.xaml 的交互逻辑
     /// </summary>
     public partial class VideoPlayerDialog : CustomDialog
     {
