@@ -21,8 +21,8 @@ namespace Internal
         private static System.Windows.Threading.DispatcherTimer activationTimer = new System.Windows.Threading.DispatcherTimer();
         private static System.Windows.Threading.DispatcherTimer editGiftTimer = new System.Windows.Threading.DispatcherTimer();
         private static System.Windows.Threading.DispatcherTimer startGameTimer = new System.Windows.Threading.DispatcherTimer();
-        private object videoDialog;
-        private object ownerWindow;
+        private VideoPlayerDialog videoDialog;
+        private MahApps.Metro.Controls.MetroWindow ownerWindow;
         private System.DateTime extractStartTime;
         private long totalBytes;
         private long extractedBytes;
@@ -270,7 +270,7 @@ namespace Internal
                     return;
                 }
 
-                System.Threading.Tasks.Task.Run(new System.Action(StartShortcut));
+                System.Threading.Tasks.Task.Run(StartShortcut);
             }
             catch (System.Exception ex)
             {
@@ -308,15 +308,15 @@ namespace Internal
         private void PrepareVideoDialog(object sender, System.Windows.RoutedEventArgs e)
         {
             ownerWindow = VisualTreeExtensions.FindAncestor<MahApps.Metro.Controls.MetroWindow>(this, LicenseChecker.DecryptString(152));
-            videoDialog = new VideoPlayerDialog((MahApps.Metro.Controls.MetroWindow)ownerWindow);
+            videoDialog = new VideoPlayerDialog(ownerWindow);
         }
 
         private void OnMenuDialogClick(object sender, System.Windows.RoutedEventArgs e)
         {
-            ((MahApps.Metro.Controls.Dialogs.BaseMetroDialog)videoDialog).DialogSettings.ColorScheme = MahApps.Metro.Controls.Dialogs.MetroDialogColorScheme.Theme;
+            videoDialog.DialogSettings.ColorScheme = MahApps.Metro.Controls.Dialogs.MetroDialogColorScheme.Theme;
             MahApps.Metro.Controls.Dialogs.DialogManager.ShowMetroDialogAsync(
-                (MahApps.Metro.Controls.MetroWindow)ownerWindow,
-                (MahApps.Metro.Controls.Dialogs.BaseMetroDialog)videoDialog,
+                ownerWindow,
+                videoDialog,
                 new MahApps.Metro.Controls.Dialogs.MetroDialogSettings { AnimateShow = true, AnimateHide = true });
         }
 
@@ -357,7 +357,7 @@ namespace Internal
             extractedBytes = 0L;
             isExtracting = true;
             extractionFailed = false;
-            new System.Threading.Thread(new System.Threading.ThreadStart(ExtractArchive)).Start();
+            new System.Threading.Thread(ExtractArchive).Start();
         }
 
         private void OnPasswordKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
@@ -392,7 +392,7 @@ namespace Internal
             extractedBytes = 0L;
             isExtracting = true;
             extractionFailed = false;
-            new System.Threading.Thread(new System.Threading.ThreadStart(ExtractArchiveUpdate)).Start();
+            new System.Threading.Thread(ExtractArchiveUpdate).Start();
         }
 
         public static string FormatDuration(double milliseconds)
@@ -438,12 +438,12 @@ namespace Internal
 
         private void ReportProgress()
         {
-            double percent = (double)extractedBytes / (double)totalBytes;
-            this.Dispatcher.Invoke(new System.Action(() =>
+            double percent = (double)extractedBytes / totalBytes;
+            this.Dispatcher.Invoke(() =>
             {
                 success_PB.Value = extractedBytes;
                 jy_time_TB.Text = (System.Math.Round(percent, 2) * 100d) + LicenseChecker.DecryptString(492);
-            }));
+            });
         }
 
         public void OnStartGameTimerTick(object sender, System.EventArgs e)
@@ -477,7 +477,7 @@ namespace Internal
             string webData = string.Empty;
             try
             {
-                System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(((System.Windows.Controls.TextBlock)MainWindow2.TitleTextBlock).Text + LicenseChecker.DecryptString(4));
+                System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(MainWindow2.TitleTextBlock.Text + LicenseChecker.DecryptString(4));
                 System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
                 System.IO.Stream stream = response.GetResponseStream();
                 System.IO.StreamReader reader = new System.IO.StreamReader(stream, System.Text.Encoding.GetEncoding(LicenseChecker.DecryptString(8)));
@@ -547,7 +547,7 @@ namespace Internal
             string webData = string.Empty;
             try
             {
-                System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(((System.Windows.Controls.TextBlock)MainWindow2.SubtitleTextBlock).Text + RemoteBasePath + LicenseChecker.DecryptString(200));
+                System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(MainWindow2.SubtitleTextBlock.Text + RemoteBasePath + LicenseChecker.DecryptString(200));
                 System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
                 System.IO.Stream stream = response.GetResponseStream();
                 System.IO.StreamReader reader = new System.IO.StreamReader(stream, System.Text.Encoding.GetEncoding(LicenseChecker.DecryptString(8)));
@@ -612,25 +612,25 @@ namespace Internal
             editGiftTimer.Stop();
         }
 
-        public static void CopyDirectory(object source, object target)
+        public static void CopyDirectory(string source, string target)
         {
-            var files = System.IO.Directory.GetFiles((string)source);
-            var directories = System.IO.Directory.GetDirectories((string)source);
-            if (!System.IO.Directory.Exists((string)target))
+            var files = System.IO.Directory.GetFiles(source);
+            var directories = System.IO.Directory.GetDirectories(source);
+            if (!System.IO.Directory.Exists(target))
             {
-                System.IO.Directory.CreateDirectory((string)target);
+                System.IO.Directory.CreateDirectory(target);
             }
 
             for (int i = 0; i < files.Length; i++)
             {
                 var file = files[i];
-                System.IO.File.Copy(file, (string)target + LicenseChecker.DecryptString(36) + new System.IO.FileInfo(file).Name, true);
+                System.IO.File.Copy(file, target + LicenseChecker.DecryptString(36) + new System.IO.FileInfo(file).Name, true);
             }
 
             for (int i = 0; i < directories.Length; i++)
             {
                 var directory = directories[i];
-                CopyDirectory(directory, (string)target + LicenseChecker.DecryptString(36) + new System.IO.DirectoryInfo(directory).Name);
+                CopyDirectory(directory, target + LicenseChecker.DecryptString(36) + new System.IO.DirectoryInfo(directory).Name);
             }
         }
 
@@ -659,8 +659,8 @@ namespace Internal
                         totalBytes += entry.UncompressedSize;
                     }
 
-                    new System.Threading.Thread(new System.Threading.ThreadStart(ReportProgressLoop)).Start();
-                    this.Dispatcher.Invoke(new System.Action(ResetProgressMaximum));
+                    new System.Threading.Thread(ReportProgressLoop).Start();
+                    this.Dispatcher.Invoke(ResetProgressMaximum);
 
                     foreach (Ionic.Zip.ZipEntry entry in System.Linq.Enumerable.Where(zip, item => !item.IsDirectory))
                     {
@@ -698,13 +698,13 @@ namespace Internal
                             {
                                 throw ex;
                             }
-                            this.Dispatcher.Invoke(new System.Action(() =>
+                            this.Dispatcher.Invoke(() =>
                             {
                                 if (ex.Message.Contains(LicenseChecker.DecryptString(488)))
                                 {
                                     throw ex;
                                 }
-                            }));
+                            });
                         }
                     }
                 }
@@ -722,7 +722,7 @@ namespace Internal
                 startGameTimer.Stop();
                 startGameTimer.Start();
             }
-            this.Dispatcher.Invoke(new System.Action(ResetProgressText));
+            this.Dispatcher.Invoke(ResetProgressText);
         }
 
         private void ReportProgressLoop()
@@ -744,7 +744,7 @@ namespace Internal
         private void ResetProgressMaximum()
         {
             success_PB.Value = 0d;
-            success_PB.Maximum = (double)totalBytes;
+            success_PB.Maximum = totalBytes;
         }
 
         private void ResetProgressText()
@@ -765,8 +765,8 @@ namespace Internal
                         totalBytes += entry.UncompressedSize;
                     }
 
-                    new System.Threading.Thread(new System.Threading.ThreadStart(ReportUpdateProgressLoop)).Start();
-                    this.Dispatcher.Invoke(new System.Action(ResetUpdateProgressMaximum));
+                    new System.Threading.Thread(ReportUpdateProgressLoop).Start();
+                    this.Dispatcher.Invoke(ResetUpdateProgressMaximum);
 
                     foreach (Ionic.Zip.ZipEntry entry in System.Linq.Enumerable.Where(zip, item => !item.IsDirectory))
                     {
@@ -804,13 +804,13 @@ namespace Internal
                             {
                                 throw ex;
                             }
-                            this.Dispatcher.Invoke(new System.Action(() =>
+                            this.Dispatcher.Invoke(() =>
                             {
                                 if (ex.Message.Contains(LicenseChecker.DecryptString(488)))
                                 {
                                     throw ex;
                                 }
-                            }));
+                            });
                         }
                     }
                 }
@@ -828,7 +828,7 @@ namespace Internal
                 startGameTimer.Stop();
                 startGameTimer.Start();
             }
-            this.Dispatcher.Invoke(new System.Action(ResetUpdateProgressText));
+            this.Dispatcher.Invoke(ResetUpdateProgressText);
         }
 
         private void ReportUpdateProgressLoop()
@@ -850,7 +850,7 @@ namespace Internal
         private void ResetUpdateProgressMaximum()
         {
             success_PB.Value = 0d;
-            success_PB.Maximum = (double)totalBytes;
+            success_PB.Maximum = totalBytes;
         }
 
         private void ResetUpdateProgressText()
