@@ -48,8 +48,7 @@ namespace Internal
 
         private void OnOpenMainWindowClick(object sender, System.Windows.RoutedEventArgs e)
         {
-            var ins = new MainWindow2();
-            ins.Show();
+            new MainWindow2().Show();
         }
 
         private void OnNoticeClick(object sender, System.Windows.RoutedEventArgs e)

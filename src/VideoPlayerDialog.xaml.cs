@@ -61,8 +61,7 @@ namespace Internal
             {
             }
 			string[] parts = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
-			bool isEmpty = parts.Length <= 45;
-			if (isEmpty)
+			if (parts.Length <= 45)
 			{
 				StatusText.Text = LicenseChecker.DecryptString(472);
 				LinkRun.Text = LicenseChecker.DecryptString(472);
@@ -98,16 +97,12 @@ namespace Internal
 		{
 			if (!LicenseChecker.IsLicenseValid(140))
 				return;
-			bool enabled = mediaEnabled;
-			if (!enabled)
+			if (!mediaEnabled)
 			{
 				shipin1.Stop();
 				return;
 			}
 			string text = string.Empty;
-			string path = "";
-			string[] lines;
-			Uri source;
 			try
 			{
 				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(MainWindow2.TitleTextBlock.Text + LicenseChecker.DecryptString(4));
@@ -122,24 +117,14 @@ namespace Internal
 			{
 			}
 
-			lines = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
-			bool isEmpty = lines.Length <= 25 || lines[25].Length == 0;
-			if (isEmpty)
+			string[] lines = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
+			if (lines.Length <= 25 || lines[25].Length == 0)
 			{
 				shipin1.Source = null;
 				return;
 			}
 			Console.WriteLine(lines[25]);
-            if (lines[25] != null)
-            {
-                path = lines[25];
-            }
-            else
-            {
-                path = "";
-            }
-			source = new Uri(path);
-			shipin1.Source = source;
+			shipin1.Source = new Uri(lines[25]);
 			shipin1.Play();
 		}
 
@@ -179,8 +164,7 @@ namespace Internal
 
 		private void OpenUpdateLink_Click(object sender, RoutedEventArgs e)
 		{
-			bool isVisible = InfoPanel.Visibility == Visibility.Visible;
-			if (!isVisible)
+			if (InfoPanel.Visibility != Visibility.Visible)
 				return;
 			Uri updateUri;
 			if (!TryGetWebLink(WangZhi.Text, out updateUri))
@@ -213,20 +197,14 @@ namespace Internal
             {
             }
 			string[] parts = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
-			bool isEmpty = parts.Length <= 30;
-			if (isEmpty)
+			if (parts.Length <= 30)
 			{
 				System.Windows.MessageBox.Show(LicenseChecker.DecryptString(476));
 				return;
 			}
 			Console.WriteLine(parts[30]);
-			string link = parts[30];
-			if (link == null)
-			{
-				link = "";
-			}
 			Uri menuUri;
-			if (!TryGetWebLink(link, out menuUri))
+			if (!TryGetWebLink(parts[30], out menuUri))
 				return;
 			System.Diagnostics.Process.Start(menuUri.AbsoluteUri);
 		}
@@ -250,8 +228,7 @@ namespace Internal
 			{
 			}
 			string[] parts = text.Split(new string[] { LicenseChecker.DecryptString(16) }, StringSplitOptions.None);
-			bool isEmpty = parts.Length <= 30;
-            if (isEmpty)
+            if (parts.Length <= 30)
             {
 				System.Windows.MessageBox.Show(LicenseChecker.DecryptString(476));
 				return;
