@@ -165,8 +165,8 @@ namespace Internal
                 return;
             }
 
-            var dire = new System.IO.DirectoryInfo(DataFolder ?? "");
-            if (dire.GetFiles().Length + dire.GetDirectories().Length == 0)
+            var dataDirectory = new System.IO.DirectoryInfo(DataFolder ?? "");
+            if (dataDirectory.GetFiles().Length + dataDirectory.GetDirectories().Length == 0)
             {
                 tTanChuShiYongJieSuoCunDang.Text = LicenseChecker.DecryptString(88);
                 TanChuShiYongJieSuoCunDang.IsOpen = true;
@@ -196,8 +196,8 @@ namespace Internal
 
         private void OnRestoreFolderClick(object sender, System.Windows.RoutedEventArgs e)
         {
-            var dire = new System.IO.DirectoryInfo(LicenseChecker.DecryptString(100));
-            if (!dire.Exists || dire.GetFiles().Length + dire.GetDirectories().Length == 0)
+            var backupDirectory = new System.IO.DirectoryInfo(LicenseChecker.DecryptString(100));
+            if (!backupDirectory.Exists || backupDirectory.GetFiles().Length + backupDirectory.GetDirectories().Length == 0)
             {
                 tTanChuShiYongJieSuoCunDang.Text = LicenseChecker.DecryptString(104);
                 TanChuShiYongJieSuoCunDang.IsOpen = true;

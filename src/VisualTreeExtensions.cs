@@ -7,9 +7,9 @@ namespace Internal {
 		public static T FindAncestor<T> (DependencyObject element, string name) where T : FrameworkElement {
 			// Starts at the parent, so the element itself is never returned; an empty or null name
 			// matches any ancestor of type T.
-			for (DependencyObject @do = VisualTreeHelper.GetParent (element); null != @do; @do = VisualTreeHelper.GetParent (@do))
-				if (@do is T && (((T)@do).Name == name | string.IsNullOrEmpty (name)))
-					return (T)@do;
+			for (DependencyObject ancestor = VisualTreeHelper.GetParent (element); null != ancestor; ancestor = VisualTreeHelper.GetParent (ancestor))
+				if (ancestor is T && (((T)ancestor).Name == name | string.IsNullOrEmpty (name)))
+					return (T)ancestor;
 			// Null when no ancestor matches.
 			return default (T);
 		}
